@@ -1,0 +1,9 @@
+namespace MimeTro
+{
+    public enum CompleteState
+    {
+        Success,
+        Failure,
+        CRCFailure
+    }
+}

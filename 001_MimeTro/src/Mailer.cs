@@ -1,0 +1,34 @@
+using System.Net.Mail;
+using System.Configuration;
+namespace MimeTro
+{
+    public class Mailer
+    {
+        public static string SMTPServerName
+        {
+            get
+            {
+                return ConfigurationManager.AppSettings["NotificationSMTPServer"];
+            }
+        }
+
+        public static string NotificationEMailAddress
+        {
+            get
+            {
+                return ConfigurationManager.AppSettings["NotificationEmailAddress"];
+            }
+        }
+		
+        public static void NotifyByEmail(string Subject, string Message)
+        {
+            using (System.Net.Mail.MailMessage email = new System.Net.Mail.MailMessage(NotificationEMailAddress, NotificationEMailAddress))
+            {
+                email.Subject = Subject;
+                email.Body = Message;
+                SmtpClient client = new SmtpClient(SMTPServerName);
+                client.Send(email);
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace MimeTro
+{
+    public class ServerUnlicensedException : System.ApplicationException
+    {
+
+    }
+}
