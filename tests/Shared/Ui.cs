@@ -69,7 +69,7 @@ static class Ui
         return type.GetMethod(name, All).Invoke(target is Type ? null : target, args);
     }
 
-    public static Control Control(Form form, string name)
+    public static Control Control(Control form, string name)
     {
         return (Control)Get(form, name);
     }
@@ -90,6 +90,14 @@ static class Ui
     {
         Type type = part.GetType(brivoLix);
         Set(type, "_State", Enum.Parse(type.GetNestedType("LicenseState"), state));
+    }
+
+    /// <summary>Pumps the message loop until done() or the seconds run out; returns done().</summary>
+    public static bool WaitFor(Func<bool> done, int seconds = 30)
+    {
+        DateTime end = DateTime.Now.AddSeconds(seconds);
+        while (!done() && DateTime.Now < end) Pump(50);
+        return done();
     }
 
     public static void Pump(int milliseconds)
