@@ -8,7 +8,7 @@ namespace MimeTro
         {
             get
             {
-                return ConfigurationManager.AppSettings["NotificationSMTPServer"];
+                return ZenbeTro.GetValue("NotificationSMTPServer");
             }
         }
 
@@ -16,7 +16,7 @@ namespace MimeTro
         {
             get
             {
-                return ConfigurationManager.AppSettings["NotificationEmailAddress"];
+                return ZenbeTro.GetValue("NotificationEmailAddress");
             }
         }
 		

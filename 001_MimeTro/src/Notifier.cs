@@ -13,7 +13,7 @@ namespace MimeTro
                 return;
             }
 
-            if (System.Configuration.ConfigurationManager.AppSettings["NotificationEmailAddress"] != "" && System.Configuration.ConfigurationManager.AppSettings["NotificationEmailAddress"] != null)
+            if (ZenbeTro.GetValue("NotificationEmailAddress") != "" && ZenbeTro.GetValue("NotificationEmailAddress") != null)
             {
                 string subject;
                 string message;

@@ -12,7 +12,7 @@ namespace MimeTro
             // Get Users and folders .xml
             _Folders = new UsersAndFoldersDataSet();
 
-            string uploadLocation = ConfigurationManager.AppSettings["UploadDirectory"];
+            string uploadLocation = ZenbeTro.GetValue("UploadDirectory");
 
             if (!uploadLocation.EndsWith("\\"))
             {
@@ -33,7 +33,7 @@ namespace MimeTro
 
         public static void SaveConfig(UsersAndFoldersDataSet ds)
         {
-            string uploadLocation = ConfigurationManager.AppSettings["UploadDirectory"];
+            string uploadLocation = ZenbeTro.GetValue("UploadDirectory");
 
             if (!uploadLocation.EndsWith("\\"))
             {

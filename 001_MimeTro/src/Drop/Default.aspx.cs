@@ -201,6 +201,9 @@ namespace MimeTro.Drop
 
                     //Close the File
                     myFile.Close();
+
+                    // The file is the whole answer: the page's own markup must not follow it.
+                    System.Web.HttpContext.Current.Response.SuppressContent = true;
                 }
                 catch (Exception ex)
                 {
@@ -217,15 +220,17 @@ namespace MimeTro.Drop
 
         private static bool IsInsideFolder(string baseFolder, string candidate)
         {
+            // GetFullPath gives the platform's separator (a backslash on Windows, a slash under
+            // Mono's MONO_IOMAP), so the comparison ends both paths with that one.
             string root = System.IO.Path.GetFullPath(baseFolder);
-            if (!root.EndsWith("\\"))
+            if (!root.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
             {
-                root += "\\";
+                root += System.IO.Path.DirectorySeparatorChar;
             }
             string full = System.IO.Path.GetFullPath(candidate);
-            if (!full.EndsWith("\\"))
+            if (!full.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
             {
-                full += "\\";
+                full += System.IO.Path.DirectorySeparatorChar;
             }
             return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
