@@ -1,4 +1,3 @@
-using System.IO;
 using System.Reflection;
 using Xunit;
 
@@ -40,11 +39,10 @@ namespace MimeTro.Tests
         public void GetFolderForUserFollowsTheUserFolderConfiguration()
         {
             Site site = _sites.Gated;
-            File.WriteAllText(Path.Combine(site.Root, "Probe.aspx"), "<%@ Page Language=\"C#\" %>[<%= MimeTro.UsersAndFoldersConfiguration.GetFolderForUser(Request[\"user\"], Request[\"default\"] == \"1\") %>]");
-            var folders = new System.Collections.Generic.List<string>();
-            foreach (string query in new[] { "user=alice", "user=bob", "user=carol", "user=dave", "user=dave&default=1", "user=bob&default=1" })
-                folders.Add(site.Get("Probe.aspx?" + query));
-            Assert.Equal(new[] { "[Shared]", "[bob]", "[carol]", "[dave]", "[]", "[]" }, folders);
+            string f = "MimeTro.UsersAndFoldersConfiguration.GetFolderForUser";
+            string folders = site.Probe("string.Join(\"|\", " + f + "(\"alice\", false), " + f + "(\"bob\", false), " + f + "(\"carol\", false), "
+                + f + "(\"dave\", false), " + f + "(\"dave\", true), " + f + "(\"bob\", true))");
+            Assert.Equal("[Shared|bob|carol|dave||]", folders);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace MimeTro.Tests
         public readonly string Url;
         readonly Process _server;
 
-        public Site(string licenceState)
+        public Site(string licenceState, int smtpPort)
         {
             string dir = Path.Combine(Path.GetTempPath(), "mimetro-" + Guid.NewGuid().ToString("N"));
             Root = Path.Combine(dir, "www");
@@ -45,7 +45,9 @@ namespace MimeTro.Tests
                 "<ConfiguredUsers><UserName>bob</UserName><FolderID>2</FolderID></ConfiguredUsers>" +
                 "<ConfiguredUsers><UserName>carol</UserName></ConfiguredUsers>" +
                 "</UsersAndFoldersDataSet>");
-            SetSettings("UploadDirectory", Uploads);
+            SetSettings("UploadDirectory", Uploads, "NotificationSMTPServer", "127.0.0.1");
+            File.WriteAllText(Path.Combine(Root, "web.config"), WebConfig.Replace("</configuration>",
+                "<system.net><mailSettings><smtp><network port=\"" + smtpPort + "\" /></smtp></mailSettings></system.net></configuration>"));
             if (licenceState != null)
             {
                 File.WriteAllText(Path.Combine(Root, "Global.asax"),
@@ -57,10 +59,7 @@ namespace MimeTro.Tests
                     "}\n</script>\n");
             }
 
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = FreePort();
             Url = "http://127.0.0.1:" + port + "/";
 
             ProcessStartInfo start = new ProcessStartInfo("bash", "\"" + Path.Combine(Repo, "001_MimeTro/serve.sh") + "\"");
@@ -83,6 +82,29 @@ namespace MimeTro.Tests
                 catch (WebException) { System.Threading.Thread.Sleep(100); }
             }
             throw new TimeoutException("the site did not start");
+        }
+
+        public static bool WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++) System.Threading.Thread.Sleep(100);
+            return done();
+        }
+
+        public static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        /// <summary>Writes a test-only page into the web root and returns what it gives.</summary>
+        public string Probe(string code)
+        {
+            string name = "Probe" + Guid.NewGuid().ToString("N") + ".aspx";
+            File.WriteAllText(Path.Combine(Root, name), "<%@ Page Language=\"C#\" %>[<%= " + code + " %>]");
+            return Get(name);
         }
 
         static void Copy(string from, string to)
@@ -155,23 +177,43 @@ namespace MimeTro.Tests
         }
     }
 
-    /// <summary>Both sites, started once for all the tests: one behind the gate, one refused.</summary>
+    /// <summary>Both sites, started once for all the tests, one behind the gate, one refused,
+    /// and the SMTP server (Python's smtpd) their notification mails go to.</summary>
     public class Sites : IDisposable
     {
         public Site Gated;
         public Site Refused;
+        readonly Process _smtp;
+        readonly StringBuilder _mail = new StringBuilder();
 
         public Sites()
         {
-            Task<Site> refused = Task.Run(() => new Site(null));
-            Gated = new Site("Enterprise");
+            int smtpPort = Site.FreePort();
+            ProcessStartInfo start = new ProcessStartInfo("python3", "-u -m smtpd -n -c DebuggingServer 127.0.0.1:" + smtpPort);
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            start.RedirectStandardError = true;
+            _smtp = Process.Start(start);
+            _smtp.OutputDataReceived += (s, e) => { lock (_mail) _mail.AppendLine(e.Data); };
+            _smtp.BeginOutputReadLine();
+            _smtp.BeginErrorReadLine();
+
+            Task<Site> refused = Task.Run(() => new Site(null, smtpPort));
+            Gated = new Site("Enterprise", smtpPort);
             Refused = refused.Result;
+        }
+
+        /// <summary>The mails received so far.</summary>
+        public string Mail
+        {
+            get { lock (_mail) return _mail.ToString(); }
         }
 
         public void Dispose()
         {
             Gated.Dispose();
             Refused.Dispose();
+            _smtp.Kill();
         }
     }
 
