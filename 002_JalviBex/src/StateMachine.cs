@@ -166,8 +166,7 @@ namespace JalviBex
 
         /// <summary>
         /// Returns true when the upload was set to run. If the row is already in Current, it is
-        /// reused in place. Note that the running check looks for 'Transfering', while the other
-        /// methods use 'In Progress'.
+        /// reused in place. A running upload is 'In Progress', as the other methods look for it.
         /// </summary>
         public static bool ResumeUpload(string UploadID)
         {
@@ -202,13 +201,13 @@ namespace JalviBex
 
             //Check for any running transfers. 
             DataView RunningTransfers = new DataView(_CurrentDataSet.Uploads); 
-            RunningTransfers.RowFilter = "[Status] = 'Transfering'";
+            RunningTransfers.RowFilter = "[Status] = 'In Progress'";
             //check if no other uploads are running
             bool bIsRunning = (RunningTransfers.Count == 0);
 
             if (bIsRunning == true)
             {
-                CurrentEntry.Status = "Transfering";
+                CurrentEntry.Status = "In Progress";
             }
             else
             {
@@ -368,11 +367,9 @@ namespace JalviBex
                 using (RegistryKey NewKey = RoamingKey.OpenSubKey(UploadKey))
                 {
 
-                    // This reads the value "CRCCHeck", which differs in case from the "CRCCheck"
-                    // read in NewUpload; registry value names ignore case. StartTime must be a
-                    // string that DateTime.Parse accepts.
+                    // StartTime must be a string that DateTime.Parse accepts.
                     ds.Uploads.AddUploadsRow(UploadKey, (string)NewKey.GetValue("Filename"), (string)NewKey.GetValue("URL"), "Paused",
-                        (string)NewKey.GetValue("Identifier"), bool.Parse((string)NewKey.GetValue("CRCCHeck")),
+                        (string)NewKey.GetValue("Identifier"), bool.Parse((string)NewKey.GetValue("CRCCheck")),
                         (int)NewKey.GetValue("NumOfRetries"), long.Parse((string)NewKey.GetValue("FileSize")), DateTime.MinValue, DateTime.Parse((string)NewKey.GetValue("StartTime")));
                 }
             }

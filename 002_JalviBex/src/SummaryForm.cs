@@ -35,7 +35,8 @@ namespace JalviBex
                         e.Cancel = true;
                     else
                     {
-                        foreach (Default form in OpenForms)
+                        // Each close takes the window out of OpenForms, so the loop walks a copy.
+                        foreach (Default form in OpenForms.ToArray())
                         {
                             form.PauseUpload();
                             form.Close();
