@@ -161,7 +161,7 @@ namespace JalviBex.Tests
         [Fact]
         public void SecondUploadWaitsQueuedAndStartsWhenTheFirstCompletes()
         {
-            string first = MakeFile(24 * 1024 * 1024), second = MakeFile(1024 * 1024);
+            string first = MakeFile(64 * 1024 * 1024), second = MakeFile(1024 * 1024);
             Default running = StartUpload(first, _sites.Gated.Url, false);
             WaitForSomeBytes(running);
             Default queued = StartUpload(second, _sites.Gated.Url, false);
