@@ -2,6 +2,7 @@
 // drives the forms' private controls, and sets a part's cached licence state behind its gate.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 
@@ -18,7 +19,7 @@ static class Ui
         var timer = new Timer { Interval = 100 };
         timer.Tick += (s, e) =>
         {
-            foreach (Form form in new List<Form>(Application.OpenForms.Cast()))
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
                 if (!form.Modal || !form.Visible || seen.Contains(form)) continue;
                 seen.Add(form);
@@ -37,11 +38,6 @@ static class Ui
     public static List<string> Answer(Action action, DialogResult answer)
     {
         return Answer(action, (f, text) => answer);
-    }
-
-    static IEnumerable<Form> Cast(this FormCollection forms)
-    {
-        foreach (Form f in forms) yield return f;
     }
 
     public static object Get(object target, string name)
