@@ -27,7 +27,10 @@ namespace MimeTro
         {
             if (BrivoLix.IsUnlicensed)
             {
-                throw new ServerUnlicensedException();
+                // A refusal is a message, which the client shows so the user can pick another server.
+                chunkSize = 0;
+                message = new ServerUnlicensedException().Message;
+                return null;
             }
             string identifier = Guid.NewGuid().ToString();
             Directory.CreateDirectory(TempFolder);

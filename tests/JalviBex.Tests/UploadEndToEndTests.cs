@@ -261,11 +261,15 @@ namespace JalviBex.Tests
         [Fact]
         public void ErrorsShowOnTheTransferWindow()
         {
-            Form error = null;
-            Default refused = StartUpload(MakeFile(1000), _sites.Refused.Url, false);
-            Ui.Answer(() => Ui.WaitFor(() => error != null), (dialog, text) => { error = dialog; return DialogResult.OK; });
-            Assert.IsType<ErrorDialog>(error);
-            Assert.True(Ui.WaitFor(() => Status(refused) == "An error has occurred while transferring file."), Status(refused));
+            var dialogs = new List<Form>();
+            Default refused = null;
+            Ui.Answer(() =>
+            {
+                refused = StartUpload(MakeFile(1000), _sites.Refused.Url, false);
+                Assert.True(Ui.WaitFor(() => Status(refused) == "This server's licence does not allow uploads."), Status(refused));
+            }, (dialog, text) => { dialogs.Add(dialog); return DialogResult.OK; });
+            Assert.Empty(dialogs);
+            Assert.Equal(FormState.NotStarted, refused.CurrentState);
             Assert.True(Ui.Control(refused, "UploadButton").Enabled);
 
             string file = MakeFile(24 * 1024 * 1024);

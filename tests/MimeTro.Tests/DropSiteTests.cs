@@ -52,14 +52,17 @@ namespace MimeTro.Tests
             Assert.Equal("\\Sub\\Deep", Heading(deep));
             Assert.Contains("There are no files to display in this folder.", deep);
 
-            using (HttpWebResponse download = Click(site, sub, "b.pdf$DownloadImageButton"))
-            using (MemoryStream bytes = new MemoryStream())
-            {
-                download.GetResponseStream().CopyTo(bytes);
-                Assert.Equal("application/pdf", download.ContentType);
-                Assert.Equal("attachment; filename=b.pdf", download.Headers["Content-Disposition"]);
-                Assert.Equal(File.ReadAllBytes(Path.Combine(site.Uploads, "Sub/b.pdf")), bytes.ToArray());
-            }
+            File.WriteAllBytes(Path.Combine(site.Uploads, "Sub/empty.txt"), new byte[0]);
+            foreach (string file in new[] { "b.pdf", "empty.txt" })
+                using (HttpWebResponse download = Click(site, sub, file + "$DownloadImageButton"))
+                using (MemoryStream bytes = new MemoryStream())
+                {
+                    download.GetResponseStream().CopyTo(bytes);
+                    Assert.Contains(download.ContentLength, new[] { -1, bytes.Length }); // no length promised and not sent
+                    Assert.Equal(file == "b.pdf" ? "application/pdf" : "text/plain", download.ContentType);
+                    Assert.Equal("attachment; filename=" + file, download.Headers["Content-Disposition"]);
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(site.Uploads, "Sub", file)), bytes.ToArray());
+                }
 
             string up = Site.Text(Click(site, sub, "UpFolderUserControl1$UpLinkButton"));
             Assert.Equal("Welcome to Kestrel Transfer Services Drop Directory", Heading(up));

@@ -3,7 +3,6 @@ extern alias client;
 using System;
 using System.IO;
 using System.IO.Compression;
-using System.Web.Services.Protocols;
 using client::JalviBex.MimeTro;
 using client::JalviBex.Upload;
 using Xunit;
@@ -151,8 +150,8 @@ namespace MimeTro.Tests
             {
                 int chunkSize;
                 string message;
-                SoapException refused = Assert.Throws<SoapException>(() => proxy.StartUpload("x.bin", 1, out chunkSize, out message));
-                Assert.Contains("MimeTro.ServerUnlicensedException", refused.Message);
+                Assert.Null(proxy.StartUpload("x.bin", 1, out chunkSize, out message));
+                Assert.Equal("This server's licence does not allow uploads.", message);
             }
         }
 
