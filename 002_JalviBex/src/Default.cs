@@ -588,10 +588,10 @@ namespace JalviBex
 			_lastTimeToDate = ts;
 			
 			// Calc Seconds Rate
-			long bytesPerTick = ts.Ticks / (completedBytes - _startByte);
+			double bytesPerTick = (double) ts.Ticks / (completedBytes - _startByte);
 			
 			// Calculate times remaining based on rate.
-			TimeSpan timeRemaining = new TimeSpan(bytesPerTick * (totalBytes - completedBytes));
+			TimeSpan timeRemaining = new TimeSpan((long) (bytesPerTick * (totalBytes - completedBytes)));
 			
 			//Building String
 			string tr;

@@ -197,7 +197,7 @@ namespace JalviBex
                     case BrivoLix.LicenseState.TrialNotExpired:
                         this.Text += "Trial - " + BrivoLix.DaysLeft.ToString() + " days left";
 
-                        DialogResult trialResult = new ActivationForm().ShowDialog();
+                        DialogResult trialResult = ShowActivationForm();
                         if (trialResult == DialogResult.Abort)
                         {
                             _CloseExpiredUnlicensed = true;
@@ -209,14 +209,14 @@ namespace JalviBex
                         }
                         return;
                     case BrivoLix.LicenseState.TrialExpired:
-                        if (new ActivationForm().ShowDialog() == DialogResult.Abort)
+                        if (ShowActivationForm() == DialogResult.Abort)
                         {
                             _CloseExpiredUnlicensed = true;
                             Application.Exit();
                         }
                         break;
                     case BrivoLix.LicenseState.Invalid:
-                        if (new ActivationForm().ShowDialog() == DialogResult.Abort)
+                        if (ShowActivationForm() == DialogResult.Abort)
                         {
                             _CloseExpiredUnlicensed = true;
                             Application.Exit();
@@ -226,7 +226,7 @@ namespace JalviBex
             }
             catch
             {
-                if (new ActivationForm().ShowDialog() == DialogResult.Abort)
+                if (ShowActivationForm() == DialogResult.Abort)
                 {
                     _CloseExpiredUnlicensed = true;
                     Application.Exit();
@@ -488,9 +488,22 @@ namespace JalviBex
 
         }
 
+        /// <summary>
+        /// Shows the licence dialog and disposes it when it closes (closing does not dispose a modal
+        /// form): left to the finalizer at exit, it lays itself out again, to let go of the message
+        /// boxes that it owns, after its fonts are gone.
+        /// </summary>
+        private static DialogResult ShowActivationForm()
+        {
+            using (ActivationForm form = new ActivationForm())
+            {
+                return form.ShowDialog();
+            }
+        }
+
         private void ProductKeyLinkLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            if (new ActivationForm().ShowDialog() != DialogResult.Abort)
+            if (ShowActivationForm() != DialogResult.Abort)
             {
                 UpdateLicensing();
             }

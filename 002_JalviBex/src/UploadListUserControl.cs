@@ -7,7 +7,7 @@ namespace JalviBex
 	/// <summary>
 	/// Grid of the uploads in one UploadListDataSet. Its Resume, Pause and Delete cells raise
 	/// UploadRowAction for their row; the Delete key, allowed where the Delete column shows,
-	/// raises RowDeleting first.
+	/// raises RowDeleting first and deletes the rows that it does not cancel.
 	/// </summary>
 	public class UploadListUserControl : System.Windows.Forms.UserControl
 	{
@@ -85,11 +85,7 @@ namespace JalviBex
 		public bool DisplayDeleteColumn
 		{
 			get { return DeleteColumn.Visible; }
-			set
-			{
-				DeleteColumn.Visible = value;
-				UploadsGridView.AllowUserToDeleteRows = value;
-			}
+			set { DeleteColumn.Visible = value; }
 		}
 
 		public string DeleteColumnText
@@ -152,6 +148,28 @@ namespace JalviBex
 				RowDeleting(this, e);
 		}
 
+		/// <summary>
+		/// Mono's grid removes the selected rows on the Delete key without raising
+		/// UserDeletingRow, so the grid itself deletes no rows (AllowUserToDeleteRows stays false)
+		/// and the key is handled here.
+		/// </summary>
+		private void UploadsGridView_KeyDown(object sender, KeyEventArgs e)
+		{
+			if (e.KeyCode != Keys.Delete || !DeleteColumn.Visible)
+				return;
+
+			DataGridViewRow[] rows = new DataGridViewRow[UploadsGridView.SelectedRows.Count];
+			UploadsGridView.SelectedRows.CopyTo(rows, 0);
+			foreach (DataGridViewRow row in rows)
+			{
+				DataGridViewRowCancelEventArgs deleting = new DataGridViewRowCancelEventArgs(row);
+				UploadsGridView_UserDeletingRow(UploadsGridView, deleting);
+				if (!deleting.Cancel)
+					((DataRowView)row.DataBoundItem).Row.Delete();
+			}
+			e.Handled = true;
+		}
+
 		#region Component Designer generated code
 		private void InitializeComponent()
 		{
@@ -188,6 +206,7 @@ namespace JalviBex
 			this.UploadsGridView.TabIndex = 0;
 			this.UploadsGridView.CellContentClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.UploadsGridView_CellContentClick);
 			this.UploadsGridView.UserDeletingRow += new System.Windows.Forms.DataGridViewRowCancelEventHandler(this.UploadsGridView_UserDeletingRow);
+			this.UploadsGridView.KeyDown += new System.Windows.Forms.KeyEventHandler(this.UploadsGridView_KeyDown);
 			// 
 			// FileNameColumn
 			// 

@@ -132,6 +132,13 @@ namespace JalviBex.Tests
                 Ui.Set(typeof(Default), "_startTime", DateTime.Now.AddSeconds(-60));
                 Assert.Equal("9 minutes 0 seconds", Ui.Call(form, "GetTimeLeft", 1000000L, 100000L));
             }
+            using (Default form = new Default())
+            {
+                // 20 MB a second: less than a tick a byte.
+                Ui.Call(form, "GetTimeLeft", 100000000L, 0L);
+                Ui.Set(typeof(Default), "_startTime", DateTime.Now.AddSeconds(-1));
+                Assert.Equal("4 seconds", Ui.Call(form, "GetTimeLeft", 100000000L, 20000000L));
+            }
         }
 
         [Fact]
