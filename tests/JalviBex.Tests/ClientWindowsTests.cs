@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
+using MimeTro.Tests;
 using Xunit;
 
 namespace JalviBex.Tests
@@ -47,6 +50,42 @@ namespace JalviBex.Tests
             Assert.False(File.Exists(SavedFile("HistoryDataSet.xml")));
         }
     
+        /// <summary>Runs xdotool on the test's X display and returns what it prints.</summary>
+        static string Xdotool(string arguments)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process xdotool = Process.Start(start))
+            {
+                string output = xdotool.StandardOutput.ReadToEnd();
+                Assert.True(xdotool.WaitForExit(30000), "xdotool " + arguments);
+                return output.Trim();
+            }
+        }
+
+        [Fact]
+        public void ShippedClientEndsCleanlyWhenClosedAfterARefusedKey()
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(Site.Repo, "002_JalviBex/bin/Debug/JalviBex.exe") + "\"");
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = start.RedirectStandardError = true;
+            using (Process client = Process.Start(start))
+            {
+                var output = client.StandardOutput.ReadToEndAsync();
+                var errors = client.StandardError.ReadToEndAsync();
+                string window = Xdotool("search --sync --name \"^Evaluation Expired$\"");
+                Xdotool("windowfocus " + window + " sleep 0.5 type AAAA-BBBB");
+                // Update Key and Close stand at 61% and 85% of the window's width, 57% of its height.
+                var size = System.Text.RegularExpressions.Regex.Match(Xdotool("getwindowgeometry " + window), "Geometry: (\\d+)x(\\d+)").Groups;
+                string row = " " + int.Parse(size[2].Value) * 57 / 100 + " click 1";
+                Xdotool("mousemove --window " + window + " " + int.Parse(size[1].Value) * 61 / 100 + row);
+                Xdotool("windowfocus " + Xdotool("search --sync --name \"^Veltrax Transfer Services Client$\"") + " sleep 0.5 key Return");
+                Xdotool("sleep 0.5 mousemove --window " + window + " " + int.Parse(size[1].Value) * 85 / 100 + row);
+                Assert.True(client.WaitForExit(30000));
+                Assert.Equal(0, client.ExitCode);
+                Assert.DoesNotContain("unhandled exception", output.Result + errors.Result, StringComparison.OrdinalIgnoreCase);
+            }
+        }
+
         static UploadListDataSet.UploadsRow AddRow(UploadListDataSet ds, string id, string status)
         {
             return ds.Uploads.AddUploadsRow(id, "/tmp/" + id + ".bin", "http://127.0.0.1:1/", status, "server-" + id, false, -1, 10, DateTime.MinValue, DateTime.Now);
@@ -66,6 +105,7 @@ namespace JalviBex.Tests
         {
             UploadListDataSet history = new UploadListDataSet();
             AddRow(history, "done", "Completed");
+            AddRow(history, "keyed", "Completed");
             history.WriteXml(SavedFile("HistoryDataSet.xml"));
 
             using (SummaryForm summary = OpenSummaryBehindTheGate())
@@ -85,24 +125,42 @@ namespace JalviBex.Tests
                     seen.Add(form.GetType().Name);
                     return DialogResult.OK;
                 });
-                var help = Ui.Answer(() => Ui.Call(summary, "HelpLinkLabel_LinkClicked", null, null), (form, text) =>
+                // Help starts the viewer that MONO_HELP_VIEWER names (here a script that records its
+                // arguments) on the .chm of the program's folder; the build puts it beside JalviBex.exe.
+                string viewer = Path.GetTempFileName(), opened = viewer + ".args";
+                File.WriteAllText(viewer, "#!/bin/sh\necho \"$@\" > \"" + opened + "\"\n");
+                Process.Start("chmod", "+x " + viewer).WaitForExit();
+                Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
+                var help = Ui.Answer(() =>
                 {
-                    seen.Add(form.GetType().Name);
-                    return DialogResult.OK;
-                });
+                    Ui.Call(summary, "HelpLinkLabel_LinkClicked", null, null);
+                    Ui.WaitFor(() => File.Exists(opened) && new FileInfo(opened).Length > 0);
+                }, DialogResult.OK);
+                Assert.Empty(help);
+                Assert.Equal(Application.StartupPath + "/Blade Transfer Services Client.chm\n", File.ReadAllText(opened));
+                Assert.True(File.Exists(Path.Combine(Site.Repo, "002_JalviBex/bin/Debug/Blade Transfer Services Client.chm")));
                 Assert.StartsWith("Change Product Key: This copy is currently registered with an Enterprise License.", seen[0]);
                 Assert.Equal("AboutJalviBex", seen[1]);
+                // About shows the product version, which also names the data folder: the same from build to build.
+                Assert.Equal("1.0.0", typeof(SummaryForm).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion);
                 Assert.DoesNotContain("ErrorDialog", seen);
-                Assert.All(help, message => Assert.Contains("Blade Transfer Services Client.chm", message));
 
                 UploadListUserControl list = (UploadListUserControl)Ui.Control(summary, "HistoryUploadList");
                 DataGridView grid = (DataGridView)Ui.Control(list, "UploadsGridView");
-                Assert.Equal(1, StateMachine.HistoryDataSet.Uploads.Rows.Count);
-                Assert.Equal(1, grid.Rows.Count);
+                Assert.Equal(2, grid.Rows.Count);
                 int delete = ((DataGridViewColumn)Ui.Get(list, "DeleteColumn")).Index;
                 var asked = Ui.Answer(() => Ui.Call(grid, "OnCellContentClick", new DataGridViewCellEventArgs(delete, 0)), DialogResult.Yes);
                 Assert.Equal(new[] { "Are you sure you wish to delete this completed transfer?" }, asked);
+                Assert.Equal(1, grid.Rows.Count);
+
+                // The Delete key on the selected row asks the same; No keeps the row, Yes deletes it.
+                grid.Rows[0].Selected = true;
+                foreach (DialogResult answer in new[] { DialogResult.No, DialogResult.Yes })
+                    asked.AddRange(Ui.Answer(() => Ui.Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Delete)), answer));
+                Assert.Equal(3, asked.Count);
+                Assert.All(asked, question => Assert.Equal("Are you sure you wish to delete this completed transfer?", question));
                 Assert.Equal(0, grid.Rows.Count);
+                summary.Close();
             }
             StateMachine.Initialize();
             Assert.Equal(0, StateMachine.HistoryDataSet.Uploads.Rows.Count);
