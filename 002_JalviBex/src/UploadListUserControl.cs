@@ -142,12 +142,6 @@ namespace JalviBex
 			UploadRowAction(this, new UploadRowActionEventArgs((UploadListDataSet.UploadsRow)view.Row, action));
 		}
 
-		private void UploadsGridView_UserDeletingRow(object sender, DataGridViewRowCancelEventArgs e)
-		{
-			if (RowDeleting != null)
-				RowDeleting(this, e);
-		}
-
 		/// <summary>
 		/// Mono's grid removes the selected rows on the Delete key without raising
 		/// UserDeletingRow, so the grid itself deletes no rows (AllowUserToDeleteRows stays false)
@@ -163,7 +157,8 @@ namespace JalviBex
 			foreach (DataGridViewRow row in rows)
 			{
 				DataGridViewRowCancelEventArgs deleting = new DataGridViewRowCancelEventArgs(row);
-				UploadsGridView_UserDeletingRow(UploadsGridView, deleting);
+				if (RowDeleting != null)
+					RowDeleting(this, deleting);
 				if (!deleting.Cancel)
 					((DataRowView)row.DataBoundItem).Row.Delete();
 			}
@@ -205,7 +200,6 @@ namespace JalviBex
 			this.UploadsGridView.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
 			this.UploadsGridView.TabIndex = 0;
 			this.UploadsGridView.CellContentClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.UploadsGridView_CellContentClick);
-			this.UploadsGridView.UserDeletingRow += new System.Windows.Forms.DataGridViewRowCancelEventHandler(this.UploadsGridView_UserDeletingRow);
 			this.UploadsGridView.KeyDown += new System.Windows.Forms.KeyEventHandler(this.UploadsGridView_KeyDown);
 			// 
 			// FileNameColumn

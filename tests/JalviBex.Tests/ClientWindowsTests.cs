@@ -147,6 +147,7 @@ namespace JalviBex.Tests
 
                 UploadListUserControl list = (UploadListUserControl)Ui.Control(summary, "HistoryUploadList");
                 DataGridView grid = (DataGridView)Ui.Control(list, "UploadsGridView");
+                Assert.Equal(2, StateMachine.HistoryDataSet.Uploads.Rows.Count);
                 Assert.Equal(2, grid.Rows.Count);
                 int delete = ((DataGridViewColumn)Ui.Get(list, "DeleteColumn")).Index;
                 var asked = Ui.Answer(() => Ui.Call(grid, "OnCellContentClick", new DataGridViewCellEventArgs(delete, 0)), DialogResult.Yes);
