@@ -49,10 +49,7 @@ namespace MimeTro
 		FILE_TRAVERSE							= (0x0020),
 		FILE_DELETE_CHILD						= (0x0040),
 		FILE_READ_ATTRIBUTES					= (0x0080),
-		/// <summary>
-		/// Here this name also carries WRITE_DAC, so FILE_GENERIC_WRITE includes WRITE_DAC as well.
-		/// </summary>
-		FILE_WRITE_ATTRIBUTES					= (0x0100 | WRITE_DAC),
+		FILE_WRITE_ATTRIBUTES					= (0x0100),
 
 		FILE_GENERIC_READ						= (STANDARD_RIGHTS_READ     |
 												FILE_READ_DATA            |

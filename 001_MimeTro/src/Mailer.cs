@@ -26,8 +26,10 @@ namespace MimeTro
             {
                 email.Subject = Subject;
                 email.Body = Message;
-                SmtpClient client = new SmtpClient(SMTPServerName);
-                client.Send(email);
+                using (SmtpClient client = new SmtpClient(SMTPServerName))
+                {
+                    client.Send(email);
+                }
             }
         }
     }

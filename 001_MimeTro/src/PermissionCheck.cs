@@ -41,7 +41,10 @@ namespace MimeTro
 		private static extern int RevertToSelf();
 
 		[DllImport("advapi32.dll", EntryPoint="MapGenericMask")]
-		private static extern void MapGenericMask(out int AccessMask,ref GENERIC_MAPPING GenericMapping);		
+		private static extern void MapGenericMask(ref int AccessMask,ref GENERIC_MAPPING GenericMapping);		
+
+		[DllImport("advapi32.dll", EntryPoint="DuplicateToken", SetLastError=true)]
+		private static extern int DuplicateToken(int ExistingTokenHandle, int ImpersonationLevel, ref int DuplicateTokenHandle);
 
 		[DllImport("advapi32.dll", EntryPoint="OpenThreadToken")]
 		private static extern int OpenThreadToken(int ThreadHandle,int DesiredAccess, int OpenAsSelf,ref int TokenHandle);	
@@ -105,13 +108,15 @@ namespace MimeTro
 			if (filename.Substring(0, 2)=="\\\\")
 			{
 				sep=filename.IndexOf("\\", 3);
-				if (sep==0) 
+				// A share's root is \\server\share\, up to the backslash after the share name.
+				if (sep!=-1) sep=filename.IndexOf("\\", sep+1);
+				if (sep==-1) 
 				{
 					volume=filename+"\\";
 				}
 				else
 				{
-					volume=filename.Substring(0, sep);
+					volume=filename.Substring(0, sep+1);
 				}
 			}
 			else if (filename.Substring(1, 2)==":\\")
@@ -147,14 +152,29 @@ namespace MimeTro
 			}
 			GENERIC_MAPPING map;
 			map.GenericRead=0x00120089;
-			map.GenericWrite=0x00160116;
+			map.GenericWrite=0x00120116;
 			map.GenericExecute=0x001200A0;
 			map.GenericAll=0x001F01FF;
 			PRIVILEGE_SET priv;
 			int privlen=32;
 			int gafrom;
 			int status;
-			AccessCheck(sdbytes, identity.Token.ToInt32(), (int)desiredAccess, ref map, out priv, ref privlen, out gafrom, out status);
+			// AccessCheck takes an impersonation token, not the identity's primary one, and
+			// specific rights, so the token is duplicated (SecurityImpersonation) and the generic
+			// rights are mapped first.
+			int token=0;
+			if (DuplicateToken(identity.Token.ToInt32(), 2, ref token)==0)
+			{
+				return FilePermissions.ErrorOccured;
+			}
+			int desired=(int)desiredAccess;
+			MapGenericMask(ref desired, ref map);
+			int checkedAccess=AccessCheck(sdbytes, token, desired, ref map, out priv, ref privlen, out gafrom, out status);
+			CloseHandle(token);
+			if (checkedAccess==0)
+			{
+				return FilePermissions.ErrorOccured;
+			}
 			return (FilePermissions)gafrom;				
 		}
 

@@ -5,12 +5,10 @@ namespace MimeTro
 {
     public class UsersAndFoldersConfiguration
     {
-        private static UsersAndFoldersDataSet _Folders;
-
         public static UsersAndFoldersDataSet GetFolders()
         {
             // Get Users and folders .xml
-            _Folders = new UsersAndFoldersDataSet();
+            UsersAndFoldersDataSet folders = new UsersAndFoldersDataSet();
 
             string uploadLocation = ZenbeTro.GetValue("UploadDirectory");
 
@@ -21,14 +19,14 @@ namespace MimeTro
 
             try
             {
-                _Folders.ReadXml(uploadLocation + "UserFolderConfig.xml");
+                folders.ReadXml(uploadLocation + "UserFolderConfig.xml");
             }
             catch
             {
-                return _Folders;
+                return folders;
             }
 
-            return _Folders;
+            return folders;
         }
 
         public static void SaveConfig(UsersAndFoldersDataSet ds)

@@ -1,12 +1,13 @@
 /*
- * Stand-in for the four Windows calls that MimeTro's PermissionCheck.CheckFileAccess makes
- * (kernel32's GetVersionEx and GetVolumeInformation, advapi32's GetFileSecurity and
- * AccessCheck), for Mono on Linux, where MimeTro.dll.config maps those DLLs here. Each answers
- * as Windows does for the same call: an NT platform; a volume that keeps persistent ACLs; a
- * self-relative security descriptor built from the file's owner, group and mode (the size
- * needed and error 122 first), or a failure for a file this process cannot read; and an
- * access check that fails, granting nothing, when asked for a generic right that the mapping
- * has not turned into specific rights.
+ * Stand-in for the Windows calls that MimeTro's PermissionCheck.CheckFileAccess makes
+ * (kernel32's GetVersionEx, GetVolumeInformation and CloseHandle, advapi32's GetFileSecurity,
+ * DuplicateToken, MapGenericMask and AccessCheck), for Mono on Linux, where MimeTro.dll.config
+ * maps those DLLs here. Each answers as Windows does for the same call: an NT platform; a volume
+ * that keeps persistent ACLs; a self-relative security descriptor built from the file's owner,
+ * group and mode (the size needed and error 122 first), or a failure for a file this process
+ * cannot read; an impersonation token duplicated from the identity's primary token; generic
+ * rights mapped to specific ones; and an access check that fails, granting nothing, when given
+ * a token that is not an impersonation token or a generic right that is not mapped.
  */
 #include <errno.h>
 #include <string.h>
@@ -16,6 +17,7 @@
 #define ERROR_ACCESS_DENIED 5
 #define ERROR_INSUFFICIENT_BUFFER 122
 #define ERROR_GENERIC_NOT_MAPPED 1360
+#define ERROR_NO_IMPERSONATION_TOKEN 1309
 #define FS_CASE_SENSITIVE 0x1
 #define FS_CASE_IS_PRESERVED 0x2
 #define FS_PERSISTENT_ACLS 0x8
@@ -105,11 +107,39 @@ int GetFileSecurity(const char *file, int requested, unsigned char *sd, int leng
 
 typedef struct { unsigned read, write, execute, all; } GENERIC_MAPPING;
 
+/* A primary token is the uid that Mono's WindowsIdentity gives; its duplicates for
+ * impersonation carry this bit. */
+#define IMPERSONATION_TOKEN 0x40000000
+
+int DuplicateToken(int existing, int level, int *duplicate)
+{
+    *duplicate = existing | IMPERSONATION_TOKEN;
+    return 1;
+}
+
+int CloseHandle(int handle)
+{
+    return 1;
+}
+
+void MapGenericMask(unsigned *mask, const GENERIC_MAPPING *mapping)
+{
+    if (*mask & 0x80000000u) *mask |= mapping->read;
+    if (*mask & 0x40000000u) *mask |= mapping->write;
+    if (*mask & 0x20000000u) *mask |= mapping->execute;
+    if (*mask & 0x10000000u) *mask |= mapping->all;
+    *mask &= ~GENERIC_BITS;
+}
+
 int AccessCheck(const unsigned char *sd, int token, unsigned desired, const GENERIC_MAPPING *mapping,
                 void *privileges, int *privilegesLength, unsigned *granted, int *status)
 {
     *granted = 0;
     *status = 0;
+    if (!(token & IMPERSONATION_TOKEN)) {
+        errno = ERROR_NO_IMPERSONATION_TOKEN;
+        return 0;
+    }
     if (desired & GENERIC_BITS) {
         errno = ERROR_GENERIC_NOT_MAPPED;
         return 0;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Text.RegularExpressions;
@@ -69,18 +70,33 @@ namespace MimeTro.Tests
         }
 
         [Fact]
-        public void ServesNothingOutsideTheUploadFolder()
+        public void ServesNothingOutsideTheUploadFolderOrHiddenFromTheListing()
         {
             Site site = _sites.Gated;
             string root = site.Get(Page);
-            string outside = Site.Text(Click(site, root, "..$FolderNameLinkButton"));
-            Assert.Equal("Welcome to Kestrel Transfer Services Drop Directory", Heading(outside));
-            Assert.Contains("a.txt$FileNameLinkButton", outside);
-
-            using (HttpWebResponse response = Click(site, root, "..\\..\\etc\\hostname$FileNameLinkButton"))
+            foreach (string folder in new[] { "..", "temp" })
             {
-                Assert.Null(response.Headers["Content-Disposition"]);
-                Assert.StartsWith("text/html", response.ContentType);
+                string outside = Site.Text(Click(site, root, folder + "$FolderNameLinkButton"));
+                Assert.Equal("Welcome to Kestrel Transfer Services Drop Directory", Heading(outside));
+                Assert.Contains("a.txt$FileNameLinkButton", outside);
+            }
+
+            string locked = Path.Combine(site.Uploads, "locked.txt");
+            File.WriteAllText(locked, "x");
+            Process.Start("chmod", "000 " + locked).WaitForExit();
+            try
+            {
+                Assert.DoesNotContain("locked.txt$FileNameLinkButton", Listed(site.Get(Page)));
+                foreach (string file in new[] { "..\\..\\etc\\hostname", "UserFolderConfig.xml", "thumbs.db", "locked.txt" })
+                    using (HttpWebResponse response = Click(site, root, file + "$FileNameLinkButton"))
+                    {
+                        Assert.Null(response.Headers["Content-Disposition"]);
+                        Assert.StartsWith("text/html", response.ContentType);
+                    }
+            }
+            finally
+            {
+                File.Delete(locked);
             }
         }
 

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Reflection;
 using Xunit;
 
@@ -33,6 +34,15 @@ namespace MimeTro.Tests
             var sizes = new[] { 0L, 1000L, 2048L, 5L << 20, 3L << 30 };
             var texts = System.Array.ConvertAll(sizes, size => (string)method.Invoke(page, new object[] { size }));
             Assert.Equal(new[] { "0 Bytes", "1000 Bytes", "2 KB", "5 MB", "3 GB" }, texts);
+        }
+
+        [Fact]
+        public void CheckFileAccessGrantsTheMappedRightsThatTheFileAllows()
+        {
+            Site site = _sites.Gated;
+            string check = "(int)MimeTro.PermissionCheck.CheckFileAccess(\"" + Path.Combine(site.Uploads, "a.txt") + "\", MimeTro.FilePermissions.";
+            string granted = site.Probe("string.Join(\"|\", " + check + "GENERIC_READ), " + check + "GENERIC_WRITE), " + check + "FILE_GENERIC_WRITE))");
+            Assert.Equal("[" + 0x120089 + "|" + 0x120116 + "|" + 0x120116 + "]", granted);
         }
 
         [Fact]

@@ -71,7 +71,13 @@ namespace MimeTro.Drop
 
         private void DownloadFile(string Path, string FileName)
         {
-            if (!IsInsideFolder(Path, Path + FileName))
+            // Only what the listing shows is served: no configuration or thumbs.db file, and no
+            // file that may not be read.
+            FileInfo fileInfo = new FileInfo(Path + FileName);
+            if (!IsInsideFolder(Path, Path + FileName) ||
+                fileInfo.Name.ToLower() == "userfolderconfig.xml" ||
+                fileInfo.Name.ToLower() == "thumbs.db" ||
+                (int)PermissionCheck.CheckFileAccess(fileInfo.FullName, FilePermissions.GENERIC_READ) <= 0)
             {
                 return;
             }
@@ -165,9 +171,10 @@ namespace MimeTro.Drop
                 int sizeOfBlockToRead;
 
                 //Open the file.
+                FileStream myFile = null;
                 try
                 {
-                    FileStream myFile = new FileStream(Path + FileName, FileMode.Open, FileAccess.Read);
+                    myFile = new FileStream(Path + FileName, FileMode.Open, FileAccess.Read);
 
                     fileSize = myFile.Length;
                     dataToRead = fileSize;
@@ -188,13 +195,17 @@ namespace MimeTro.Drop
                             // Read the bytes.
                             byte[] fileBlock = new byte[sizeOfBlockToRead];
                             int length = myFile.Read(fileBlock, 0, sizeOfBlockToRead);
+                            if (length == 0)
+                            {
+                                break; // the file is shorter than it was
+                            }
 
                             // Length is the actual bytes read
                             dataToRead = dataToRead - length;
                             dataSent += length;
 
                             // write the data out to the client.
-                            System.Web.HttpContext.Current.Response.BinaryWrite(fileBlock);
+                            System.Web.HttpContext.Current.Response.OutputStream.Write(fileBlock, 0, length);
                             System.Web.HttpContext.Current.Response.Flush();
                         }
                     }
@@ -211,6 +222,13 @@ namespace MimeTro.Drop
                 {
                     Microsoft.Practices.EnterpriseLibrary.ExceptionHandling.ExceptionPolicy.HandleException(ex, "Log Only Policy");
                     return;
+                }
+                finally
+                {
+                    if (myFile != null)
+                    {
+                        myFile.Close();
+                    }
                 }
             }   
             catch (Exception ex)
@@ -251,7 +269,7 @@ namespace MimeTro.Drop
                 }
                 else
                 {
-                    double dbl = FileSize/1024;
+                    double dbl = (double)FileSize/1024;
                     if (dbl < 1000)
                     {
                         
@@ -307,7 +325,8 @@ namespace MimeTro.Drop
                 this.HeadingLabel.Text = this.HeadingLabel.Text.Remove(this.HeadingLabel.Text.LastIndexOf("\\"));
             }
 
-            if (!IsInsideFolder(uploadDir, path))
+            // The temp folder of uploads in progress is not listed, so it is not opened either.
+            if (!IsInsideFolder(uploadDir, path) || _FolderToOpen.ToLower() == "temp")
             {
                 path = uploadDir;
                 _FileToDownload = "";
@@ -361,7 +380,7 @@ namespace MimeTro.Drop
                 // don't display our xml config file or a thumbs.db file 
                 if (fi.Name.ToLower() != "userfolderconfig.xml" && 
                     fi.Name.ToLower() != "thumbs.db" && 
-                    (int)PermissionCheck.CheckFileAccess(fi.FullName, FilePermissions.GENERIC_READ) == 0)
+                    (int)PermissionCheck.CheckFileAccess(fi.FullName, FilePermissions.GENERIC_READ) > 0)
                 {
                     DropFileUserControl fileControl;
                     fileControl = (DropFileUserControl)this.LoadControl("DropFileUserControl.ascx");
