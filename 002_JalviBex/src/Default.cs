@@ -24,7 +24,7 @@ namespace JalviBex
 	{
 		/// <summary>
 		/// Work item passed to the background worker. Restart defaults to false, which starts a new
-		/// upload; a restart needs only Identifier.
+		/// upload; a restart needs only Identifier, and FileName for its error messages.
 		/// </summary>
 		internal struct Data
 		{
@@ -44,7 +44,7 @@ namespace JalviBex
 		private FormState _CurrentState = FormState.New;
 		private System.Net.NetworkCredential _Credentials = null;
 
-		private static DateTime _startTime = DateTime.MinValue;
+		private DateTime _startTime = DateTime.MinValue;
 
 		#region Upload Form/Restart Form Code
 		public Default(string uploadID, string fileName, string url, bool doCRCCheck, int retryCount) : this(uploadID)
@@ -189,6 +189,7 @@ namespace JalviBex
 
 				Data d = new Data();
 				d.Identifier = this._UploadID;
+				d.FileName = FilePathTextBox.Text;
 				d.Restart = true;
 				BackGroundProcessor.RunWorkerAsync(d);
 
@@ -596,13 +597,13 @@ namespace JalviBex
 			//Building String
 			string tr;
 			
-			if(timeRemaining.Hours >= 1)
+			if(timeRemaining.TotalHours >= 1)
 			{
 				//Showing Hours:Min format
-				if(timeRemaining.Hours > 1)
-					tr = timeRemaining.Hours.ToString() + " hours ";
+				if(timeRemaining.TotalHours >= 2)
+					tr = ((int)timeRemaining.TotalHours).ToString() + " hours ";
 				else
-					tr = timeRemaining.Hours.ToString() + " hour ";
+					tr = ((int)timeRemaining.TotalHours).ToString() + " hour ";
 				
 				if(timeRemaining.Minutes > 1)
 					tr = tr + timeRemaining.Minutes.ToString() + " minutes";
@@ -657,7 +658,7 @@ namespace JalviBex
 			
 			// For example, 2,048 bytes shows as "2.00 KB" and 1,048,576 bytes (1,024 KB) shows as
 			// "1.00 MB".
-			double iTotF = FileSize/1024;
+			double iTotF = (double)FileSize/1024;
 			
 			if(iTotF < 1000)
 			{
@@ -727,13 +728,13 @@ namespace JalviBex
 			switch(CurrentState)
 			{
 				case FormState.InProgress:
-					if(_upload != null)
+					// The worker thread's finally block also clears _upload, so the client is read
+					// once.
+					UploadClient upload = _upload;
+					if(upload != null)
 					{
-						_upload.PauseUpload();
-						// The worker thread's finally block also clears _upload, so the field is
-						// checked again after PauseUpload returns.
-						if(_upload != null)
-							_upload.Dispose();
+						upload.PauseUpload();
+						upload.Dispose();
 						_upload = null;
 					}
 					break;
@@ -1007,7 +1008,7 @@ namespace JalviBex
 				// from the type.
 				if(((Data) e.Argument).Restart == false)
 				{
-					string fileName = new FileInfo(FileToUploadDialog.FileName).Name;
+					string fileName = new FileInfo(((Data) e.Argument).FileName).Name;
 					throw new UnableToAccessFileException("Unable to access file " + fileName +
 						". Please check that the file exists and is not in use by another program."
 						, ioex);
@@ -1021,7 +1022,7 @@ namespace JalviBex
 			}
 			catch(UnauthorizedAccessException uaex)
 			{
-				string fileName = new FileInfo(this.FileToUploadDialog.FileName).Name;
+				string fileName = new FileInfo(((Data) e.Argument).FileName).Name;
 				throw new UnableToAccessFileException("Unable to access file " + fileName +
 					". Please check that you have the required permissions to use this file."
 					, uaex);
@@ -1103,7 +1104,8 @@ namespace JalviBex
 					}
 					else if(e.Error is ApplicationException)
 					{
-						//Do Nothing
+						// A restart that failed, such as one on a file whose size has changed.
+						IOError(e.Error.Message, true);
 					}
 					else
 					{

@@ -340,6 +340,7 @@ namespace JalviBex
                 XmlReaderSettings Settings = new XmlReaderSettings();
                 Settings.DtdProcessing = DtdProcessing.Prohibit;
                 Settings.XmlResolver = null;
+                Settings.CloseInput = true; // the reader closes the file, also when ReadXml throws
                 using (XmlReader Reader = XmlReader.Create(Stream, Settings))
                 {
                     ds.ReadXml(Reader);
@@ -373,6 +374,7 @@ namespace JalviBex
                         (int)NewKey.GetValue("NumOfRetries"), long.Parse((string)NewKey.GetValue("FileSize")), DateTime.MinValue, DateTime.Parse((string)NewKey.GetValue("StartTime")));
                 }
             }
+            RoamingKey.Close();
         }        
         #endregion
 

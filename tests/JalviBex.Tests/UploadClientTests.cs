@@ -49,25 +49,30 @@ namespace JalviBex.Tests
             return data;
         }
 
-        [Fact]
-        public void RestartSendsTheChunkInFlightAgainAndGoesOnFromTheSavedPosition()
+        [Theory]
+        [InlineData("0", 2)]
+        [InlineData("1", 4)] // all read: slot 0 has nothing to send, slot 1 still sends its chunk again
+        public void RestartSendsTheChunkInFlightAgainAndGoesOnFromTheSavedPosition(string inFlightSlot, int chunksRead)
         {
             byte[] original = Random(3 * 1024 * 1024 + 5);
             Initialise(original, 0);
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Resume + @"\" + _id, true))
             {
                 int chunk = (int)key.GetValue("ChunkSize");
-                byte[] first = new byte[chunk];
-                Array.Copy(original, first, chunk);
+                long read = Math.Min((long)chunksRead * chunk, original.Length);
+                // An earlier run sent what it read but the second chunk, in flight when it stopped.
                 using (TransferServiceWse proxy = new TransferServiceWse())
                 {
                     proxy.Url = _sites.Gated.Url + "TransferService.asmx";
-                    proxy.UploadPart((string)key.GetValue("Identifier"), first, 0, chunk, false);
+                    for (long start = 0; start < read; start += chunk)
+                    {
+                        byte[] part = original.Skip((int)start).Take((int)Math.Min(chunk, read - start)).ToArray();
+                        if (start != chunk) proxy.UploadPart((string)key.GetValue("Identifier"), part, start, part.Length, false);
+                    }
                 }
-                // An earlier run sent the first chunk and stopped with the second in flight.
-                key.SetValue("CurrentPosition", 2L * chunk);
-                key.SetValue("CompletedBytes", (long)chunk);
-                using (RegistryKey slot = key.CreateSubKey("0"))
+                key.SetValue("CurrentPosition", read);
+                key.SetValue("CompletedBytes", read - chunk);
+                using (RegistryKey slot = key.CreateSubKey(inFlightSlot))
                 {
                     slot.SetValue("StartPosition", (long)chunk);
                     slot.SetValue("Length", chunk);
@@ -85,9 +90,10 @@ namespace JalviBex.Tests
         }
 
         [Fact]
-        public void FailedPartsAreRetriedUpToTheLimitThenTheUploadStops()
+        public void FailedPartsAreRetriedUpToTheLimitThenTheUploadStopsAndResumesWhole()
         {
-            Initialise(Random(3 * 1024 * 1024), 1);
+            byte[] data = Random(3 * 1024 * 1024);
+            Initialise(data, 1);
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Resume + @"\" + _id, true))
                 key.SetValue("URL", "http://127.0.0.1:" + Site.FreePort() + "/");
             var states = new List<string>();
@@ -99,6 +105,13 @@ namespace JalviBex.Tests
             Assert.Equal(1, states.Count(state => state == "ERROR"));
             Assert.Equal("MAXERROR", states.Last());
             Assert.NotNull(Registry.CurrentUser.OpenSubKey(Resume + @"\" + _id));
+
+            // Every failed part is still saved for the restart, which sends the whole file.
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Resume + @"\" + _id, true))
+                key.SetValue("URL", _sites.Gated.Url);
+            using (UploadClient client = new UploadClient())
+                Assert.Equal(CompleteState.Success, client.RestartUpload(_id));
+            Assert.Equal(data, Uploaded());
         }
 
         [Theory]
@@ -122,21 +135,21 @@ namespace JalviBex.Tests
             using (Default form = new Default())
             {
                 Assert.Equal("Calculating...", Ui.Call(form, "GetTimeLeft", 10000L, 0L));
-                Ui.Set(typeof(Default), "_startTime", DateTime.Now.AddSeconds(-3));
+                Ui.Set(form, "_startTime", DateTime.Now.AddSeconds(-3));
                 Assert.Equal("27 seconds", Ui.Call(form, "GetTimeLeft", 10000L, 1000L));
                 Assert.Equal("Completed", Ui.Call(form, "GetTimeLeft", 10000L, 10000L));
             }
             using (Default form = new Default())
             {
                 Ui.Call(form, "GetTimeLeft", 1000000L, 0L);
-                Ui.Set(typeof(Default), "_startTime", DateTime.Now.AddSeconds(-60));
+                Ui.Set(form, "_startTime", DateTime.Now.AddSeconds(-60));
                 Assert.Equal("9 minutes 0 seconds", Ui.Call(form, "GetTimeLeft", 1000000L, 100000L));
             }
             using (Default form = new Default())
             {
                 // 20 MB a second: less than a tick a byte.
                 Ui.Call(form, "GetTimeLeft", 100000000L, 0L);
-                Ui.Set(typeof(Default), "_startTime", DateTime.Now.AddSeconds(-1));
+                Ui.Set(form, "_startTime", DateTime.Now.AddSeconds(-1));
                 Assert.Equal("4 seconds", Ui.Call(form, "GetTimeLeft", 100000000L, 20000000L));
             }
         }

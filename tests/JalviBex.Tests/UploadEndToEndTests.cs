@@ -280,6 +280,12 @@ namespace JalviBex.Tests
             Ui.Click(form, "ResumeButton");
             Assert.True(Ui.WaitFor(() => Status(form).StartsWith("Unable to resume the upload")), Status(form));
             Assert.True(Ui.Control(form, "ResumeButton").Visible);
+
+            File.Move(file + ".moved", file);
+            File.AppendAllText(file, "longer");
+            Ui.Click(form, "ResumeButton");
+            Assert.True(Ui.WaitFor(() => Status(form) == "Error when attempting restart - File size does not equal original"), Status(form));
+            Assert.True(Ui.Control(form, "ResumeButton").Visible);
         }
 
         [Fact]

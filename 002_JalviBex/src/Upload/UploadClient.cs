@@ -205,9 +205,11 @@ namespace JalviBex.Upload
                     // A length of -1 is replaced by the server chunk size in SendChunk.
                     if (this.SendChunk(state, testForCompression, state.Length))
                     {
-                        // When the file is exhausted, no handle is added for this or later
-                        // threads, so Process waits only on chunks already sent.
-                        break; // If we are at the end stop now (i.e no more chunks to send
+                        // A thread with nothing to send gets no handle and leaves the list, so
+                        // handles and states stay aligned; a later thread may still resend.
+                        state.Uploader.Dispose();
+                        _states.Remove(state);
+                        continue;
                     }
 
                     testForCompression = false;
@@ -387,8 +389,9 @@ namespace JalviBex.Upload
                     }
 
                     // After a failure Resend is set, so this resends the same chunk instead of
-                    // reading new data.
-                    if (this.SendChunk(state))
+                    // reading new data. Past the error limit nothing is sent, and the slot keeps
+                    // the failed range for a restart.
+                    if (!maxErrors && this.SendChunk(state))
                     {
                         if (state.Uploader != null)
                         {
@@ -457,7 +460,12 @@ namespace JalviBex.Upload
         {
             if (_file == null)
             {
-                return true;
+                if (!state.Resend)
+                {
+                    return true;
+                }
+                // A chunk to resend after the end of the file was read opens the file again.
+                _file = File.Open(_fileName, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
             }
 
             if (chunkSize == -1)
@@ -544,7 +552,7 @@ namespace JalviBex.Upload
             }
 
             // A read of zero means end of file. The file is closed and later calls return true
-            // straight away.
+            // straight away, unless they resend.
             _file.Close();
             _file = null;
 
