@@ -71,13 +71,8 @@ namespace MimeTro.Drop
 
         private void DownloadFile(string Path, string FileName)
         {
-            // Only what the listing shows is served: no configuration or thumbs.db file, and no
-            // file that may not be read.
-            FileInfo fileInfo = new FileInfo(Path + FileName);
-            if (!IsInsideFolder(Path, Path + FileName) ||
-                fileInfo.Name.ToLower() == "userfolderconfig.xml" ||
-                fileInfo.Name.ToLower() == "thumbs.db" ||
-                (int)PermissionCheck.CheckFileAccess(fileInfo.FullName, FilePermissions.GENERIC_READ) <= 0)
+            // Only what the listing shows is served.
+            if (!IsInsideFolder(Path, Path + FileName) || !IsListed(new FileInfo(Path + FileName)))
             {
                 return;
             }
@@ -255,6 +250,17 @@ namespace MimeTro.Drop
             return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>
+        /// A file the drop site shows and serves: not our xml config file or a thumbs.db file,
+        /// and one that may be read.
+        /// </summary>
+        private static bool IsListed(FileInfo fi)
+        {
+            return fi.Name.ToLower() != "userfolderconfig.xml" &&
+                fi.Name.ToLower() != "thumbs.db" &&
+                (int)PermissionCheck.CheckFileAccess(fi.FullName, FilePermissions.GENERIC_READ) > 0;
+        }
+
         private string FormatFileSize(Int64 FileSize)
         {
             if (FileSize == (long)0)
@@ -378,9 +384,7 @@ namespace MimeTro.Drop
             foreach (FileInfo fi in di.GetFiles())
             {
                 // don't display our xml config file or a thumbs.db file 
-                if (fi.Name.ToLower() != "userfolderconfig.xml" && 
-                    fi.Name.ToLower() != "thumbs.db" && 
-                    (int)PermissionCheck.CheckFileAccess(fi.FullName, FilePermissions.GENERIC_READ) > 0)
+                if (IsListed(fi))
                 {
                     DropFileUserControl fileControl;
                     fileControl = (DropFileUserControl)this.LoadControl("DropFileUserControl.ascx");
