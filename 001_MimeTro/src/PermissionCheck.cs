@@ -151,13 +151,13 @@ namespace MimeTro
 				return FilePermissions.ErrorOccured;
 			}
 			GENERIC_MAPPING map;
-			map.GenericRead=0x00120089;
-			map.GenericWrite=0x00120116;
-			map.GenericExecute=0x001200A0;
-			map.GenericAll=0x001F01FF;
+			map.GenericRead=(int)FilePermissions.FILE_GENERIC_READ;
+			map.GenericWrite=(int)FilePermissions.FILE_GENERIC_WRITE;
+			map.GenericExecute=(int)FilePermissions.FILE_GENERIC_EXECUTE;
+			map.GenericAll=(int)FilePermissions.FILE_ALL_ACCESS;
 			PRIVILEGE_SET priv;
 			int privlen=32;
-			int gafrom;
+			int granted;
 			int status;
 			// AccessCheck takes an impersonation token, not the identity's primary one, and
 			// specific rights, so the token is duplicated (SecurityImpersonation) and the generic
@@ -169,13 +169,13 @@ namespace MimeTro
 			}
 			int desired=(int)desiredAccess;
 			MapGenericMask(ref desired, ref map);
-			int checkedAccess=AccessCheck(sdbytes, token, desired, ref map, out priv, ref privlen, out gafrom, out status);
+			int checkedAccess=AccessCheck(sdbytes, token, desired, ref map, out priv, ref privlen, out granted, out status);
 			CloseHandle(token);
 			if (checkedAccess==0)
 			{
 				return FilePermissions.ErrorOccured;
 			}
-			return (FilePermissions)gafrom;				
+			return (FilePermissions)granted;				
 		}
 
 		/// <summary>
@@ -250,10 +250,6 @@ namespace MimeTro
 				{
 					impersonationContext.Undo();
 				}
-			} 
-			catch 
-			{ 
-				throw;
 			} 
 			finally 
 			{ 

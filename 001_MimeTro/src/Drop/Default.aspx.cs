@@ -86,8 +86,7 @@ namespace MimeTro.Drop
                 System.Web.HttpContext.Current.Response.AddHeader("Content-Disposition", "attachment; filename=" + FileName);
                 
                 //Decide the file type
-                string theFile = FileName;
-                string[] splittedName = theFile.Split('.');
+                string[] splittedName = FileName.Split('.');
                 string contentType;
 
                 switch (splittedName[splittedName.Length - 1])
@@ -161,8 +160,6 @@ namespace MimeTro.Drop
                 System.Web.HttpContext.Current.Response.ContentType = contentType;
 
                 long dataToRead = 0;
-                long dataSent = 0;
-                long fileSize = 0;
                 int sizeOfBlockToRead;
 
                 //Open the file.
@@ -171,8 +168,7 @@ namespace MimeTro.Drop
                 {
                     myFile = new FileStream(Path + FileName, FileMode.Open, FileAccess.Read);
 
-                    fileSize = myFile.Length;
-                    dataToRead = fileSize;
+                    dataToRead = myFile.Length;
 
                     if (dataToRead > 0)
                     {
@@ -197,7 +193,6 @@ namespace MimeTro.Drop
 
                             // Length is the actual bytes read
                             dataToRead = dataToRead - length;
-                            dataSent += length;
 
                             // write the data out to the client.
                             System.Web.HttpContext.Current.Response.OutputStream.Write(fileBlock, 0, length);
@@ -263,7 +258,7 @@ namespace MimeTro.Drop
 
         private string FormatFileSize(Int64 FileSize)
         {
-            if (FileSize == (long)0)
+            if (FileSize == 0)
             {
                 return "0 Bytes";
             }
@@ -275,23 +270,22 @@ namespace MimeTro.Drop
                 }
                 else
                 {
-                    double dbl = (double)FileSize/1024;
-                    if (dbl < 1000)
+                    double kiloBytes = (double)FileSize/1024;
+                    if (kiloBytes < 1000)
                     {
                         
-                        return dbl.ToString("#.##") + " KB";
+                        return kiloBytes.ToString("#.##") + " KB";
                     }
                     else
                     {
-                        double dbl2 = dbl / 1024;
-                        if (dbl2 < 1000)
+                        double megaBytes = kiloBytes / 1024;
+                        if (megaBytes < 1000)
                         {
-                            double tmpDbl = ((double)dbl / (double)1024);
-                            return tmpDbl.ToString("#.##") + " MB";
+                            return megaBytes.ToString("#.##") + " MB";
                         }
                         else
                         {
-                            return ((double)dbl2 / (double)1024).ToString("#.##") + " GB";   
+                            return (megaBytes / 1024).ToString("#.##") + " GB";   
                         }
                     }
                 }
@@ -364,8 +358,6 @@ namespace MimeTro.Drop
             }
 
             int nFilesAndFolders = 0;
-
-            PermissionCheck perm = new PermissionCheck();
 
             foreach (DirectoryInfo sDir in di.GetDirectories())
             {
