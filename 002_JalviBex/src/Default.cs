@@ -589,10 +589,10 @@ namespace JalviBex
 			_lastTimeToDate = ts;
 			
 			// Calc Seconds Rate
-			double bytesPerTick = (double) ts.Ticks / (completedBytes - _startByte);
+			double ticksPerByte = (double) ts.Ticks / (completedBytes - _startByte);
 			
 			// Calculate times remaining based on rate.
-			TimeSpan timeRemaining = new TimeSpan((long) (bytesPerTick * (totalBytes - completedBytes)));
+			TimeSpan timeRemaining = new TimeSpan((long) (ticksPerByte * (totalBytes - completedBytes)));
 			
 			//Building String
 			string tr;
@@ -658,14 +658,14 @@ namespace JalviBex
 			
 			// For example, 2,048 bytes shows as "2.00 KB" and 1,048,576 bytes (1,024 KB) shows as
 			// "1.00 MB".
-			double iTotF = (double)FileSize/1024;
+			double kiloBytes = (double)FileSize/1024;
 			
-			if(iTotF < 1000)
+			if(kiloBytes < 1000)
 			{
-				return iTotF.ToString("#.00") + " KB";
+				return kiloBytes.ToString("#.00") + " KB";
 			}
 
-			return (iTotF/1024).ToString("#.00") + " MB";
+			return (kiloBytes/1024).ToString("#.00") + " MB";
 		}
 
 		private void SelectFileButton_Click(object sender, System.EventArgs e)
@@ -972,11 +972,9 @@ namespace JalviBex
 
 					Data d = (Data) e.Argument;
 
-					bool restart = d.Restart;
-
 					CompleteState cs = CompleteState.Success;
 
-					if(!restart)
+					if(!d.Restart)
 					{
 						_upload.InitialiseUpload(d.Identifier, d.Url, d.FileName, d.NumOfThreads, d.NumOfRetries, d.CRCCheck, d.Credentials, DateTime.Now);
 						e.Result = true;
@@ -1027,9 +1025,8 @@ namespace JalviBex
 					". Please check that you have the required permissions to use this file."
 					, uaex);
 			}
-			catch(InvalidOperationException ivx)
+			catch(InvalidOperationException)
 			{
-				ivx.ToString();
 				throw new ServerMessageException("The web server could not be reached or is too busy to accept client connections. Please check your network connectivity and try again.");
 			}
 			catch(ResponseProcessingException)
@@ -1119,8 +1116,8 @@ namespace JalviBex
 					// reading Result after a failed run. A fresh upload that returns normally sets
 					// true and puts the form in Queued; a restart sets false and leaves the state
 					// as it is.
-					bool restarted = (bool) e.Result;
-					if(restarted)
+					bool newUpload = (bool) e.Result;
+					if(newUpload)
 					{
 						this.ProcessProgressChanged(new NotificationState("QUEUED"));
 					}

@@ -124,9 +124,9 @@ namespace JalviBex
             UploadListDataSet.UploadsRow CurrentEntry = (UploadListDataSet.UploadsRow)CurView[0].Row;
             // The row is copied into History before it is removed from Current, so the upload is
             // never absent from both tables.
-            UploadListDataSet.UploadsRow FolderRow = (UploadListDataSet.UploadsRow)_HistoryDataSet.Uploads.Rows.Add(CurrentEntry.ItemArray);
-            FolderRow.Status = "Completed";
-            FolderRow.CompletionTime = DateTime.Now;
+            UploadListDataSet.UploadsRow HistoryRow = (UploadListDataSet.UploadsRow)_HistoryDataSet.Uploads.Rows.Add(CurrentEntry.ItemArray);
+            HistoryRow.Status = "Completed";
+            HistoryRow.CompletionTime = DateTime.Now;
 
             _CurrentDataSet.Uploads.RemoveUploadsRow(CurrentEntry);
             _CurrentDataSet.AcceptChanges();
@@ -155,9 +155,9 @@ namespace JalviBex
             }
 
             UploadListDataSet.UploadsRow CurrentEntry = (UploadListDataSet.UploadsRow)CurView[0].Row; 
-            UploadListDataSet.UploadsRow FolderRow = (UploadListDataSet.UploadsRow)_PausedDataSet.Uploads.Rows.Add(CurrentEntry.ItemArray);
-            if (errored == true) FolderRow.Status = "Errored";
-            else FolderRow.Status = "Paused"; 
+            UploadListDataSet.UploadsRow PausedRow = (UploadListDataSet.UploadsRow)_PausedDataSet.Uploads.Rows.Add(CurrentEntry.ItemArray);
+            if (errored == true) PausedRow.Status = "Errored";
+            else PausedRow.Status = "Paused"; 
 
             _CurrentDataSet.Uploads.RemoveUploadsRow(CurrentEntry);
             _CurrentDataSet.AcceptChanges();
@@ -170,7 +170,7 @@ namespace JalviBex
         /// </summary>
         public static bool ResumeUpload(string UploadID)
         {
-            bool BothEntries = false; 
+            bool AlreadyCurrent = false; 
 
             DataView CurView = new DataView(_PausedDataSet.Uploads); 
             CurView.RowFilter = "UploadID='" + FilterValue(UploadID) + "'"; 
@@ -183,12 +183,12 @@ namespace JalviBex
                 {
                     throw new ApplicationException("Unable to find paused transfer with identifier:" + UploadID);
                 }
-                BothEntries = true; 
+                AlreadyCurrent = true; 
             }
 
             UploadListDataSet.UploadsRow CurrentEntry; 
 
-            if (BothEntries == false)
+            if (AlreadyCurrent == false)
             {
                 UploadListDataSet.UploadsRow CurrentEntryFromPausedTable = (UploadListDataSet.UploadsRow)CurView[0].Row;
                 CurrentEntry = (UploadListDataSet.UploadsRow)_CurrentDataSet.Uploads.Rows.Add(CurrentEntryFromPausedTable.ItemArray);
@@ -203,9 +203,9 @@ namespace JalviBex
             DataView RunningTransfers = new DataView(_CurrentDataSet.Uploads); 
             RunningTransfers.RowFilter = "[Status] = 'In Progress'";
             //check if no other uploads are running
-            bool bIsRunning = (RunningTransfers.Count == 0);
+            bool NoneRunning = (RunningTransfers.Count == 0);
 
-            if (bIsRunning == true)
+            if (NoneRunning == true)
             {
                 CurrentEntry.Status = "In Progress";
             }
@@ -216,7 +216,7 @@ namespace JalviBex
             _CurrentDataSet.AcceptChanges();
             _PausedDataSet.AcceptChanges(); 
 
-            return bIsRunning; 
+            return NoneRunning; 
         }
 
         public static UploadListDataSet.UploadsRow GetPausedUpload(string UploadID)
@@ -360,9 +360,9 @@ namespace JalviBex
         {
             RegistryKey RoamingKey = Registry.CurrentUser.OpenSubKey(@"Software\Blade\TransferServices");
             if (RoamingKey == null) return; 
-            string[] Products = RoamingKey.GetSubKeyNames();
+            string[] UploadKeys = RoamingKey.GetSubKeyNames();
 
-            foreach (string UploadKey in Products)
+            foreach (string UploadKey in UploadKeys)
             {
                 //Find transfers that were not completed
                 using (RegistryKey NewKey = RoamingKey.OpenSubKey(UploadKey))

@@ -55,18 +55,16 @@ namespace JalviBex
         private void HelpLinkLabel_LinkClicked(
             object sender, LinkLabelLinkClickedEventArgs e)
         {
-            string ErrorMessage = "";
+            string HelpFile = "";
             try
             {
-                string FileName = System.Windows.Forms.Application.StartupPath;
-
-                ErrorMessage = FileName + "\\" + "Blade Transfer Services Client.chm";
-                HelpProvider1.HelpNamespace = ErrorMessage;
+                HelpFile = System.Windows.Forms.Application.StartupPath + "\\" + "Blade Transfer Services Client.chm";
+                HelpProvider1.HelpNamespace = HelpFile;
                 Help.ShowHelp(this, HelpProvider1.HelpNamespace);
             }
             catch
             {
-                UIFunctions.ShowMessage("Unable to show help file " + ErrorMessage + ". The help file may have been deleted. ");
+                UIFunctions.ShowMessage("Unable to show help file " + HelpFile + ". The help file may have been deleted. ");
             }
         }
 

@@ -7,9 +7,7 @@ namespace JalviBex.Upload
             SymmetricEncryption SE = new SymmetricEncryption(SymmetricEncryption.Provider.Rijndael);
             Data InitVector = new Data("ENCRYPTION_KEY_PLACEHOLDER");
             Data Encrypted = SE.Encrypt(new Data(PlainText), InitVector);
-            string Result = Encrypted.ToBase64();
-
-            return Result;
+            return Encrypted.ToBase64();
         }
 
         public static string Decrypt(string EncryptedText)

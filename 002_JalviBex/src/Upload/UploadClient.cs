@@ -126,10 +126,6 @@ namespace JalviBex.Upload
             {
                 throw new ServerMessageException(appex.Message, appex);
             }
-            catch
-            {
-                throw;
-            }
             // Registry state is written only after the server has accepted the upload, so a failed
             // start leaves nothing to resume.
             this.SetupRegistry();
