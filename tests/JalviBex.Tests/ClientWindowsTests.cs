@@ -65,7 +65,7 @@ namespace JalviBex.Tests
         [Fact]
         public void ShippedClientEndsCleanlyWhenClosedAfterARefusedKey()
         {
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(Site.Repo, "002_JalviBex/bin/Debug/JalviBex.exe") + "\"");
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(Site.Repo, "JalviBex/bin/Debug/JalviBex.exe") + "\"");
             start.UseShellExecute = false;
             start.RedirectStandardOutput = start.RedirectStandardError = true;
             using (Process client = Process.Start(start))
@@ -138,7 +138,7 @@ namespace JalviBex.Tests
                 }, DialogResult.OK);
                 Assert.Empty(help);
                 Assert.Equal(Application.StartupPath + "/Blade Transfer Services Client.chm\n", File.ReadAllText(opened));
-                Assert.True(File.Exists(Path.Combine(Site.Repo, "002_JalviBex/bin/Debug/Blade Transfer Services Client.chm")));
+                Assert.True(File.Exists(Path.Combine(Site.Repo, "JalviBex/bin/Debug/Blade Transfer Services Client.chm")));
                 Assert.StartsWith("Change Product Key: This copy is currently registered with an Enterprise License.", seen[0]);
                 Assert.Equal("AboutJalviBex", seen[1]);
                 // About shows the product version, which also names the data folder: the same from build to build.

@@ -12,7 +12,7 @@ using Xunit;
 namespace MimeTro.Tests
 {
     /// <summary>
-    /// The site as the README serves it (001_MimeTro/serve.sh), from a temporary copy of the web
+    /// The site as the README serves it (MimeTro/serve.sh), from a temporary copy of the web
     /// root on a free loopback port, with an upload folder of its own. Behind the gate, a
     /// test-only Global.asax sets BrivoLix._State at Application_Start.
     /// </summary>
@@ -30,7 +30,7 @@ namespace MimeTro.Tests
             string dir = Path.Combine(Path.GetTempPath(), "mimetro-" + Guid.NewGuid().ToString("N"));
             Root = Path.Combine(dir, "www");
             Uploads = Path.Combine(dir, "uploads");
-            Copy(Path.Combine(Repo, "001_MimeTro/src"), Root);
+            Copy(Path.Combine(Repo, "MimeTro/src"), Root);
             Directory.CreateDirectory(Path.Combine(Uploads, "temp"));
             Directory.CreateDirectory(Path.Combine(Uploads, "Empty"));
             Directory.CreateDirectory(Path.Combine(Uploads, "Sub/Deep"));
@@ -62,7 +62,7 @@ namespace MimeTro.Tests
             int port = FreePort();
             Url = "http://127.0.0.1:" + port + "/";
 
-            ProcessStartInfo start = new ProcessStartInfo("bash", "\"" + Path.Combine(Repo, "001_MimeTro/serve.sh") + "\"");
+            ProcessStartInfo start = new ProcessStartInfo("bash", "\"" + Path.Combine(Repo, "MimeTro/serve.sh") + "\"");
             start.UseShellExecute = false;
             start.EnvironmentVariables["PORT"] = port.ToString();
             start.EnvironmentVariables["WEBROOT"] = Root;
