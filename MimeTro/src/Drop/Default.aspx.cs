@@ -200,9 +200,6 @@ namespace MimeTro.Drop
                         }
                     }
 
-                    //Close the File
-                    myFile.Close();
-
                     // The file is the whole answer: the page's own markup must not follow it. The
                     // flush sends the headers of an empty file's answer before that.
                     System.Web.HttpContext.Current.Response.Flush();
