@@ -729,12 +729,12 @@ namespace JalviBex
 			{
 				case FormState.InProgress:
 					// The worker thread's finally block also clears _upload, so the client is read
-					// once.
+					// once. The worker disposes it when its run ends: disposing it here as well
+					// closed the file under the worker's own Dispose.
 					UploadClient upload = _upload;
 					if(upload != null)
 					{
 						upload.PauseUpload();
-						upload.Dispose();
 						_upload = null;
 					}
 					break;
