@@ -213,7 +213,9 @@ namespace MimeTro.Tests
         {
             Gated.Dispose();
             Refused.Dispose();
-            _smtp.Kill();
+            // Kill throws on a process that has ended, and the SMTP server was once seen to end
+            // before this cleanup, after every test had passed.
+            if (!_smtp.HasExited) _smtp.Kill();
         }
     }
 
